@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using BepInEx.Configuration;
+using GameNetcodeStuff;
+using UnityEngine;
+
+namespace ScrapValueDetector
+{
+    internal class Config
+    {
+        public int[] TargetValues { get; private set; }
+
+        /// <summary>
+        /// Entries that fail to parse are dropped: " 5, x,10" gives [5, 10], since surrounding
+        /// spaces parse. Duplicates are kept.
+        /// </summary>
+        private int[] ParseIntList(string str)
+        {
+            var result = new List<int>();
+            foreach (var x in str.Split(","))
+            {
+                if (int.TryParse(x, out int y))
+                {
+                    result.Add(y);
+                }
+            }
+            return result.ToArray();
+        }
+    }
+}
