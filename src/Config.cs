@@ -13,6 +13,17 @@ namespace ScrapValueDetector
     {
         public int[] TargetValues { get; private set; }
 
+        public Config(ConfigFile cfg)
+        {
+            var targetValues = cfg.Bind(
+                "General",
+                "TargetValues",
+                "69,77,420",
+                "Comma-separated scrap values to detect. Entries that are not whole numbers are ignored."
+            );
+            TargetValues = ParseIntList(targetValues.Value);
+        }
+
         /// <summary>
         /// Entries that fail to parse are dropped: " 5, x,10" gives [5, 10], since surrounding
         /// spaces parse. Duplicates are kept.

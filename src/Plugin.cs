@@ -25,6 +25,7 @@ public class Plugin : BaseUnityPlugin
     {
         Log = base.Logger;
         InputActionsInstance = new ScrapValueDetectorInputActions();
+        InputActionsInstance.DetectKey.performed += context => HUDManager.Instance.DetectValuableScrap_performed(context);
         Config = new Config(base.Config);
 
         // Patching last means no patch runs before Log and Config exist.

@@ -46,6 +46,7 @@ internal static class RoundManagerPatch
             return;
         }
 
+        NotificationManager.ReportAllProbabilities();
         var detected = new List<SpawnedScrapItem>();
         // Tile bounds are gathered once for the whole batch.
         var tilesAndBounds = LethalDunGenUtils.FindTilesAndBounds();
