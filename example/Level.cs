@@ -105,7 +105,7 @@ public class Level
         }
     }
 
-    private static Tile AddTile(GameObject root, string name, Vector3 position)
+    public static Tile AddTile(GameObject root, string name, Vector3 position)
     {
         var tile = new GameObject(name).AddComponent<Tile>();
         tile.transform.parent = root.transform;

@@ -51,26 +51,18 @@ public class RulesTests
     {
         Engine.Clear();
         var root = new GameObject("Root");
-        var first = AddTile(root, new Vector3(0, 0, 0));
+        var first = Level.AddTile(root, "Tile", new Vector3(0, 0, 0));
         first.Bounds = new Bounds(new Vector3(0, 0, 0), new Vector3(10, 10, 10));
-        var moved = AddTile(root, new Vector3(100, 0, 0));
+        var moved = Level.AddTile(root, "Tile", new Vector3(100, 0, 0));
         moved.OverrideAutomaticTileBounds = true;
         moved.TileBoundsOverride = new Bounds(new Vector3(0, 0, 0), new Vector3(10, 10, 10));
-        AddTile(root, new Vector3(0, 0, 0)).Bounds = first.Bounds;
+        Level.AddTile(root, "Tile", new Vector3(0, 0, 0)).Bounds = first.Bounds;
 
         var tiles = LethalDunGenUtils.FindTilesAndBounds(root);
 
         Assert.Same(moved, tiles.FindTileContaining(ItemAt(new Vector3(100, 0, 0))));
         Assert.Same(first, tiles.FindTileContaining(ItemAt(new Vector3(1, 1, 1))));
         Assert.Null(tiles.FindTileContaining(ItemAt(new Vector3(50, 0, 0))));
-    }
-
-    private static Tile AddTile(GameObject root, Vector3 position)
-    {
-        var tile = new GameObject("Tile").AddComponent<Tile>();
-        tile.transform.parent = root.transform;
-        tile.transform.position = position;
-        return tile;
     }
 
     private static GrabbableObject ItemAt(Vector3 position)
