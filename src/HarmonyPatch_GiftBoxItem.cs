@@ -17,7 +17,7 @@ internal static class GiftBoxPatch
     /// </summary>
     [HarmonyPrefix]
     [HarmonyPatch("OpenGiftBoxClientRpc")]
-    private static void SpawnScrapInLevelPrefixPatch(
+    private static void OpenGiftBoxClientRpcPrefix(
         // instance:
         GiftBoxItem __instance,
         // original args:
@@ -33,7 +33,7 @@ internal static class GiftBoxPatch
 
     [HarmonyPostfix]
     [HarmonyPatch("OpenGiftBoxClientRpc")]
-    private static void SpawnScrapInLevelPostfixPatch(
+    private static void OpenGiftBoxClientRpcPostfix(
         // instance:
         GiftBoxItem __instance,
         // original args:

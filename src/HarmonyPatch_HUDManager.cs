@@ -17,7 +17,7 @@ internal static class HUDManagerPatch
     /// </summary>
     [HarmonyPrefix]
     [HarmonyPatch("Update")]
-    static void UpdatePostfix(HUDManager __instance)
+    static void UpdatePrefix(HUDManager __instance)
     {
         if (HUDManagerExtensions.replacePingingScanWithValuableScrapTimer > 0f)
         {

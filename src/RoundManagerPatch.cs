@@ -16,7 +16,7 @@ internal static class RoundManagerPatch
     /// </summary>
     [HarmonyPrefix]
     [HarmonyPatch("SyncScrapValuesClientRpc")]
-    private static void SpawnScrapInLevelPrefixPatch(
+    private static void SyncScrapValuesClientRpcPrefix(
         // instance:
         RoundManager __instance,
         // original args:
@@ -31,7 +31,7 @@ internal static class RoundManagerPatch
 
     [HarmonyPostfix]
     [HarmonyPatch("SyncScrapValuesClientRpc")]
-    private static void SpawnScrapInLevelPostfixPatch(
+    private static void SyncScrapValuesClientRpcPostfix(
         // instance:
         RoundManager __instance,
         // original args:
