@@ -31,11 +31,11 @@ namespace ScrapValueDetector
         private int[] ParseIntList(string str)
         {
             var result = new List<int>();
-            foreach (var x in str.Split(","))
+            foreach (var entry in str.Split(","))
             {
-                if (int.TryParse(x, out int y))
+                if (int.TryParse(entry, out int value))
                 {
-                    result.Add(y);
+                    result.Add(value);
                 }
             }
             return result.ToArray();

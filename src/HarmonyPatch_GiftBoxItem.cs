@@ -82,23 +82,23 @@ internal static class GiftBoxExtensions
         // Waits for the end of the frame before reading the item's components and value.
         yield return new WaitForEndOfFrame();
 
-        if (!netObject.TryGetComponent<GrabbableObject>(out var Item))
+        if (!netObject.TryGetComponent<GrabbableObject>(out var grabbableObj))
         {
             yield break;
         }
 
         var tilesAndBounds = LethalDunGenUtils.FindTilesAndBounds();
 
-        if (!Plugin.Config.TargetValues.Contains(Item.scrapValue))
+        if (!Plugin.Config.TargetValues.Contains(grabbableObj.scrapValue))
         {
             yield break;
         }
 
         // An item outside every tile's bounds is reported in "unknown".
-        var tile = tilesAndBounds.FindTileContaining(Item);
+        var tile = tilesAndBounds.FindTileContaining(grabbableObj);
         var tileName = tile.PrettyName();
-        var x = new SpawnedScrapItem(Item, tileName);
+        var scrapItem = new SpawnedScrapItem(grabbableObj, tileName);
 
-        NotificationManager.Report([x]);
+        NotificationManager.Report([scrapItem]);
     }
 }

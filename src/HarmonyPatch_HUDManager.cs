@@ -150,9 +150,9 @@ internal static class HUDManagerExtensions
 
         var camera = playerScript.gameplayCamera;
 
-        var x = camera.WorldToViewportPoint(grabbableObj.transform.position);
+        var viewport = camera.WorldToViewportPoint(grabbableObj.transform.position);
         // Viewport x and y run from 0 to 1 across the screen, and negative z is behind the camera.
-        if (x.x < 0f || x.x > 1f || x.y < 0f || x.y > 1f || x.z < 0f)
+        if (viewport.x < 0f || viewport.x > 1f || viewport.y < 0f || viewport.y > 1f || viewport.z < 0f)
         {
             return false;
         }

@@ -19,23 +19,23 @@ internal static class NotificationManager
     /// </summary>
     public static void ReportAllProbabilities()
     {
-        var list = new List<Item>();
+        var items = new List<Item>();
         var weights = new List<int>();
         var lines = new List<string>();
 
-        foreach (var x in RoundManager.Instance.currentLevel.spawnableScrap)
+        foreach (var spawnable in RoundManager.Instance.currentLevel.spawnableScrap)
         {
-            list.Add(x.spawnableItem);
-            weights.Add(x.rarity);
+            items.Add(spawnable.spawnableItem);
+            weights.Add(spawnable.rarity);
         }
         var rarityTotal = weights.Sum();
         var totalWithRange = 0f;
-        for (int i = 0; i < list.Count; i += 1)
+        for (int i = 0; i < items.Count; i += 1)
         {
             // If every rarity is zero, this float division gives NaN.
             var prob = (float)weights[i] / rarityTotal;
-            var minValue = list[i].minValue;
-            var maxValue = list[i].maxValue;
+            var minValue = items[i].minValue;
+            var maxValue = items[i].maxValue;
             var range = maxValue - minValue + 1;
 
             // Several targets in one range, or one target in several ranges, add one line each.
@@ -46,7 +46,7 @@ internal static class NotificationManager
                     var localProb = prob / range;
                     totalWithRange += localProb;
 
-                    lines.Add($"{i}, {minValue}, {maxValue}, {localProb:N4}, {list[i].itemName}");
+                    lines.Add($"{i}, {minValue}, {maxValue}, {localProb:N4}, {items[i].itemName}");
                 }
             }
         }
@@ -80,12 +80,12 @@ internal static class NotificationManager
     {
         yield return _waitForSeconds1;
 
-        foreach (var x in items)
+        foreach (var item in items)
         {
             HUDManager.Instance.DisplayTip(
                 $"OMFG! Lucky scrap spawned!",
-                $"{x.Name} worth ${x.Value}\n"
-                + $"Located in {x.TileName}"
+                $"{item.Name} worth ${item.Value}\n"
+                + $"Located in {item.TileName}"
             );
             yield return _waitForSeconds5;
         }
@@ -123,13 +123,13 @@ internal static class NotificationManager
 /// </summary>
 internal readonly struct SpawnedScrapItem(GrabbableObject GrabbableObject, string TileName)
 {
-    private readonly GrabbableObject o = GrabbableObject;
+    private readonly GrabbableObject grabbableObject = GrabbableObject;
 
-    public Item Item => o.itemProperties;
+    public Item Item => grabbableObject.itemProperties;
 
     public string Name => Item.itemName;
 
-    public int Value => o.scrapValue;
+    public int Value => grabbableObject.scrapValue;
 
     public string TileName { get; } = TileName;
 }

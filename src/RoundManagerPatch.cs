@@ -59,19 +59,19 @@ internal static class RoundManagerPatch
                 continue;
             }
 
-            if (!netObject.TryGetComponent<GrabbableObject>(out var Item))
+            if (!netObject.TryGetComponent<GrabbableObject>(out var grabbableObj))
             {
                 continue;
             }
 
             // The value comes from the spawned object. allScrapValue is not consulted.
-            if (Plugin.Config.TargetValues.Contains(Item.scrapValue))
+            if (Plugin.Config.TargetValues.Contains(grabbableObj.scrapValue))
             {
-                var tile = tilesAndBounds.FindTileContaining(Item);
+                var tile = tilesAndBounds.FindTileContaining(grabbableObj);
                 var tileName = tile.PrettyName();
-                var x = new SpawnedScrapItem(Item, tileName);
+                var scrapItem = new SpawnedScrapItem(grabbableObj, tileName);
 
-                detected.Add(x);
+                detected.Add(scrapItem);
             }
         }
 

@@ -13,10 +13,10 @@ internal static class ScanNodePropertiesExtensions
         var grabbableObj = self.GetComponentInParent<GrabbableObject>();
         if (grabbableObj != null)
         {
-            var dx = Vector3.Distance(playerScript.transform.position, grabbableObj.transform.position);
+            var distance = Vector3.Distance(playerScript.transform.position, grabbableObj.transform.position);
             // Rounds to one decimal: 12.345 becomes 12.3.
-            var dx1 = Mathf.Round(dx * 10.0f) / 10.0f;
-            self.subText += $"\n(distance: {dx1:F1})";
+            var roundedDistance = Mathf.Round(distance * 10.0f) / 10.0f;
+            self.subText += $"\n(distance: {roundedDistance:F1})";
         }
     }
 

@@ -18,9 +18,9 @@ internal static class StringExtensions
     /// <summary>
     /// N.B.: Cheeky Extension!
     /// </summary>
-    public static string Repeat(this char chatToRepeat, int repeat)
+    public static string Repeat(this char charToRepeat, int repeat)
     {
-        return new string(chatToRepeat, repeat);
+        return new string(charToRepeat, repeat);
     }
 
     public static string Repeat(this string stringToRepeat, int repeat)
@@ -63,9 +63,9 @@ internal static class StringExtensions
             }
 
             // split line and trim:
-            var x = span.Slice(0, pos);
+            var line = span.Slice(0, pos);
             span = span.Slice(pos, span.Length - pos);
-            list.Add(x.Trim().ToString());
+            list.Add(line.Trim().ToString());
         }
 
         // add the tail as a new line:
