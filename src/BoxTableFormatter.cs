@@ -20,7 +20,7 @@ internal static class BoxTableFormatter
         var formatter = new BoxTableFormatterInternal(tableWidth);
         int contentWidth = formatter.ContentWidth;
 
-        yield return formatter.FormatTableHeader();
+        yield return formatter.FormatTableTop();
         yield return formatter.FormatTableHeader(header);
         yield return formatter.FormatTableSeparator();
         foreach (var row in rows)
@@ -60,7 +60,7 @@ internal static class BoxTableFormatter
         /// </summary>
         public int ContentWidth => tableWidth - HORIZONTAL_PADDING;
 
-        public string FormatTableHeader()
+        public string FormatTableTop()
         {
             return FormatSimpleRepeat('╒', '═', '╕');
         }
