@@ -4,7 +4,6 @@ using System.Linq;
 using GameNetcodeStuff;
 using HarmonyLib;
 using UnityEngine;
-using ScrapValueDetector;
 
 namespace ScrapValueDetector;
 
